@@ -10,7 +10,7 @@ using Gml.Launcher.ViewModels.Pages;
 
 namespace Gml.Launcher.Views.Pages;
 
-public class LoginPageView : ReactiveUserControl<LoginPageViewModel>
+public partial class LoginPageView : ReactiveUserControl<LoginPageViewModel>
 {
     public LoginPageView()
     {

@@ -26,12 +26,14 @@ public partial class LoginPageView : ReactiveUserControl<LoginPageViewModel>
     {
         // Fires on every edit, including the one made by setting Text below; the filter is
         // idempotent, so the second pass changes nothing. Pasted forbidden characters are stripped
-        // here, not rejected.
+        // here, not rejected; an edit with nothing to strip keeps its caret.
         if (sender is TextBox textBox && !string.IsNullOrEmpty(textBox.Text))
         {
             // Удаляем все символы, кроме разрешенных
-            textBox.Text = Regex.Replace(textBox.Text, @"[^a-zA-Z0-9_]", "");
-            // Ставим курсор в конец
+            var text = Regex.Replace(textBox.Text, @"[^a-zA-Z0-9_]", "");
+            if (text == textBox.Text) return;
+            textBox.Text = text;
+            // Ставим курсор в конец, если что-то удалено
             textBox.CaretIndex = textBox.Text.Length;
         }
     }

@@ -64,6 +64,10 @@ public class LoginPageTests
         _window.KeyTextInput("ab! cД_1");
         Assert.Equal("abc_1", _boxes[0].Text);
         Assert.Equal("abc_1", _viewModel.Login);
+        _boxes[0].CaretIndex = 1;
+        _window.KeyTextInput("x");
+        _window.KeyTextInput("y");
+        Assert.Equal("axybc_1", _boxes[0].Text);
     }
 
     [AvaloniaFact]

@@ -21,7 +21,7 @@ public partial class LoginPageView : ReactiveUserControl<LoginPageViewModel>
         AvaloniaXamlLoader.Load(this);
     }
     
-    // Добавляем новый метод для фильтрации недопустимых символов
+    // Фильтрует недопустимые символы в логине
     private void OnLoginTextChanged(object? sender, TextChangedEventArgs e)
     {
         // Fires on every edit, including the one made by setting Text below; the filter is
